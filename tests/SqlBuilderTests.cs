@@ -1,0 +1,87 @@
+using System;
+using System.Data;
+using System.Data.SqlClient;
+using Xunit;
+
+namespace ALBEZO.Common.Data.Tests
+{
+	public class SqlBuilderTests
+	{
+		// Joins script lines the way DoBuildISQL writes them.
+		private static string Script(params string[] lines)
+		{
+			return "\r\n" + string.Join("\r\n", lines) + "\r\n";
+		}
+
+		private static SqlParameter Param(string name, SqlDbType type, object value, ParameterDirection direction = ParameterDirection.Input)
+		{
+			return new SqlParameter(name, type) { Value = value, Direction = direction };
+		}
+
+		[Fact]
+		public void CommandGivesDeclaresExecAndPrints()
+		{
+			SqlCommand command = new SqlCommand("dbo.SaveOrder");
+			command.Parameters.Add(Param("@RETURN_VALUE", SqlDbType.Int, null, ParameterDirection.ReturnValue));
+			command.Parameters.Add(Param("@Total", SqlDbType.Money, null, ParameterDirection.Output));
+			command.Parameters.Add(Param("@Count", SqlDbType.Int, 1, ParameterDirection.InputOutput));
+			command.Parameters.Add(Param("@Name", SqlDbType.NVarChar, "O'Neil"));
+			Assert.Equal(Script(
+				"--TSQL Start",
+				"DECLARE @RETURN_VALUE Int",
+				"DECLARE @Total Money",
+				"DECLARE @Count Int",
+				"EXEC @RETURN_VALUE = dbo.SaveOrder",
+				"\t@Total = @Total Out,",
+				"\t@Count = @Count Out,",
+				"\t@Name = 'O''Neil'",
+				"Print 'Output param @RETURN_VALUE: ' ",
+				"Print @RETURN_VALUE",
+				"Print ''",
+				"Print 'Output param @Total: ' ",
+				"Print @Total",
+				"Print ''",
+				"Print 'Output param @Count: ' ",
+				"Print @Count",
+				"Print ''",
+				"--TSQL End"), SqlBuilder.BuildISQL(command));
+		}
+
+		[Fact]
+		public void ProcNameGivesBareExec()
+		{
+			Assert.Equal(Script("--TSQL Start", "EXEC dbo.Ping", "--TSQL End"), SqlBuilder.BuildISQL("dbo.Ping"));
+		}
+
+		[Fact]
+		public void NullOrEmptyCollectionGivesBareExec()
+		{
+			string bare = Script("--TSQL Start", "EXEC dbo.Ping", "--TSQL End");
+			Assert.Equal(bare, SqlBuilder.BuildISQL("dbo.Ping", (SqlParameterCollection)null));
+			Assert.Equal(bare, SqlBuilder.BuildISQL("dbo.Ping", new SqlCommand().Parameters));
+		}
+
+		[Fact]
+		public void ArrayQuotesByTypeAndWritesDBNullAsNull()
+		{
+			SqlParameter[] procParams =
+			{
+				Param("@Id", SqlDbType.Int, 42),
+				Param("@Note", SqlDbType.VarChar, DBNull.Value)
+			};
+			Assert.Equal(Script(
+				"--TSQL Start",
+				"EXEC dbo.GetOrder",
+				"\t@Id = 42,",
+				"\t@Note = NULL",
+				"--TSQL End"), SqlBuilder.BuildISQL("dbo.GetOrder", procParams));
+		}
+
+		[Fact]
+		public void NullValueGivesErrorComment()
+		{
+			SqlParameter[] procParams = { Param("@Id", SqlDbType.Int, null) };
+			Assert.StartsWith("-- Error producing ISQL debug script:", SqlBuilder.BuildISQL("dbo.GetOrder", procParams));
+		}
+	}
+}
