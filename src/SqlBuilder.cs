@@ -147,6 +147,14 @@ namespace ALBEZO.Common.Data
 								case "datetime":
 								case "smalldatetime":
 								case "text":
+								case "nchar":
+								case "ntext":
+								case "xml":
+								case "uniqueidentifier":
+								case "date":
+								case "time":
+								case "datetime2":
+								case "datetimeoffset":
 									// Quotes are doubled so that a value such as O'Neil becomes
 									// 'O''Neil' and stays a single literal. Dates go through
 									// ToString() here, so their text depends on the current
@@ -155,8 +163,7 @@ namespace ALBEZO.Common.Data
 									break;
 								default:
 									// Numbers and other types are written unquoted exactly as
-									// ToString() gives them. A type missing from the quoted list,
-									// such as nchar, is written unquoted as well.
+									// ToString() gives them.
 									sb.Append( "\t" + p.ParameterName + " = " + p.Value.ToString() + ",\r\n" );
 									break;
 							}

@@ -67,13 +67,19 @@ namespace ALBEZO.Common.Data.Tests
 			SqlParameter[] procParams =
 			{
 				Param("@Id", SqlDbType.Int, 42),
-				Param("@Note", SqlDbType.VarChar, DBNull.Value)
+				Param("@Note", SqlDbType.VarChar, DBNull.Value),
+				Param("@City", SqlDbType.NChar, "New York"),
+				Param("@Region", SqlDbType.UniqueIdentifier, new Guid("6f9619ff-8b86-d011-b42d-00c04fc964ff")),
+				Param("@Day", SqlDbType.Date, new DateTime(2026, 12, 13))
 			};
 			Assert.Equal(Script(
 				"--TSQL Start",
 				"EXEC dbo.GetOrder",
 				"\t@Id = 42,",
-				"\t@Note = NULL",
+				"\t@Note = NULL,",
+				"\t@City = 'New York',",
+				"\t@Region = '6f9619ff-8b86-d011-b42d-00c04fc964ff',",
+				"\t@Day = '12/13/2026 00:00:00'",
 				"--TSQL End"), SqlBuilder.BuildISQL("dbo.GetOrder", procParams));
 		}
 
