@@ -1,6 +1,7 @@
 using System;
 using System.Data;
 using System.Data.SqlClient;
+using System.Globalization;
 using System.Text;
 
 namespace ALBEZO.Common.Data
@@ -138,6 +139,10 @@ namespace ALBEZO.Common.Data
 								continue;
 							}
 
+							// The value's text is taken in the invariant culture where it can be, so
+							// numbers and dates come out the same on every machine.
+							string value = p.Value is IFormattable ? ((IFormattable)p.Value).ToString(null, CultureInfo.InvariantCulture) : p.Value.ToString();
+
 							// add proper formatting depending on data type
 							switch( p.SqlDbType.ToString().ToLower() )
 							{
@@ -156,15 +161,13 @@ namespace ALBEZO.Common.Data
 								case "datetime2":
 								case "datetimeoffset":
 									// Quotes are doubled so that a value such as O'Neil becomes
-									// 'O''Neil' and stays a single literal. Dates go through
-									// ToString() here, so their text depends on the current
-									// culture.
-									sb.Append( "\t" + p.ParameterName + " = '" + p.Value.ToString().Replace("'", "''") + "',\r\n" );
+									// 'O''Neil' and stays a single literal.
+									sb.Append( "\t" + p.ParameterName + " = '" + value.Replace("'", "''") + "',\r\n" );
 									break;
 								default:
-									// Numbers and other types are written unquoted exactly as
-									// ToString() gives them.
-									sb.Append( "\t" + p.ParameterName + " = " + p.Value.ToString() + ",\r\n" );
+									// Numbers and other types are written unquoted, as their
+									// invariant text gives them.
+									sb.Append( "\t" + p.ParameterName + " = " + value + ",\r\n" );
 									break;
 							}
 						}

@@ -1,6 +1,7 @@
 using System;
 using System.Data;
 using System.Data.SqlClient;
+using System.Globalization;
 using Xunit;
 
 namespace ALBEZO.Common.Data.Tests
@@ -81,6 +82,31 @@ namespace ALBEZO.Common.Data.Tests
 				"\t@Region = '6f9619ff-8b86-d011-b42d-00c04fc964ff',",
 				"\t@Day = '12/13/2026 00:00:00'",
 				"--TSQL End"), SqlBuilder.BuildISQL("dbo.GetOrder", procParams));
+		}
+
+		[Fact]
+		public void ScriptDoesNotDependOnCulture()
+		{
+			SqlParameter[] procParams =
+			{
+				Param("@Price", SqlDbType.Decimal, 19.99m),
+				Param("@At", SqlDbType.DateTime, new DateTime(2026, 12, 1, 8, 30, 0))
+			};
+			CultureInfo culture = CultureInfo.CurrentCulture;
+			CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+			try
+			{
+				Assert.Equal(Script(
+					"--TSQL Start",
+					"EXEC dbo.SetPrice",
+					"\t@Price = 19.99,",
+					"\t@At = '12/01/2026 08:30:00'",
+					"--TSQL End"), SqlBuilder.BuildISQL("dbo.SetPrice", procParams));
+			}
+			finally
+			{
+				CultureInfo.CurrentCulture = culture;
+			}
 		}
 
 		[Fact]
