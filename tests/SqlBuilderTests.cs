@@ -6,6 +6,9 @@ using Xunit;
 
 namespace ALBEZO.Common.Data.Tests
 {
+	/// <summary>
+	/// Tests of the BuildISQL overloads, each comparing the script returned.
+	/// </summary>
 	public class SqlBuilderTests
 	{
 		// Joins script lines the way DoBuildISQL writes them.
@@ -19,6 +22,9 @@ namespace ALBEZO.Common.Data.Tests
 			return new SqlParameter(name, type) { Value = value, Direction = direction };
 		}
 
+		/// <summary>
+		/// A command with a return value, an output and an in/out parameter and a quoted string.
+		/// </summary>
 		[Fact]
 		public void CommandGivesDeclaresExecAndPrints()
 		{
@@ -48,12 +54,18 @@ namespace ALBEZO.Common.Data.Tests
 				"--TSQL End"), SqlBuilder.BuildISQL(command));
 		}
 
+		/// <summary>
+		/// A procedure name alone gives a bare EXEC.
+		/// </summary>
 		[Fact]
 		public void ProcNameGivesBareExec()
 		{
 			Assert.Equal(Script("--TSQL Start", "EXEC dbo.Ping", "--TSQL End"), SqlBuilder.BuildISQL("dbo.Ping"));
 		}
 
+		/// <summary>
+		/// A null or empty collection gives the same bare EXEC.
+		/// </summary>
 		[Fact]
 		public void NullOrEmptyCollectionGivesBareExec()
 		{
@@ -62,6 +74,9 @@ namespace ALBEZO.Common.Data.Tests
 			Assert.Equal(bare, SqlBuilder.BuildISQL("dbo.Ping", new SqlCommand().Parameters));
 		}
 
+		/// <summary>
+		/// An array: numbers unquoted, DBNull as NULL, text, GUID and date values quoted.
+		/// </summary>
 		[Fact]
 		public void ArrayQuotesByTypeAndWritesDBNullAsNull()
 		{
@@ -84,6 +99,9 @@ namespace ALBEZO.Common.Data.Tests
 				"--TSQL End"), SqlBuilder.BuildISQL("dbo.GetOrder", procParams));
 		}
 
+		/// <summary>
+		/// Under de-DE a decimal and a date still come out in the invariant culture.
+		/// </summary>
 		[Fact]
 		public void ScriptDoesNotDependOnCulture()
 		{
@@ -109,6 +127,9 @@ namespace ALBEZO.Common.Data.Tests
 			}
 		}
 
+		/// <summary>
+		/// A parameter whose Value is null gives the error comment instead of a throw.
+		/// </summary>
 		[Fact]
 		public void NullValueGivesErrorComment()
 		{
