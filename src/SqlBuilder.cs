@@ -140,11 +140,13 @@ namespace ALBEZO.Common.Data
 							}
 
 							// The value's text is taken in the invariant culture where it can be, so
-							// numbers and dates come out the same on every machine.
-							string value = p.Value is IFormattable ? ((IFormattable)p.Value).ToString(null, CultureInfo.InvariantCulture) : p.Value.ToString();
+							// numbers come out the same on every machine; dates take the ISO 8601
+							// form, which SQL Server reads the same under every language.
+							string format = p.Value is DateTime ? "yyyy-MM-ddTHH:mm:ss.fff" : p.Value is DateTimeOffset ? "yyyy-MM-ddTHH:mm:ss.fffzzz" : null;
+							string value = p.Value is IFormattable ? ((IFormattable)p.Value).ToString(format, CultureInfo.InvariantCulture) : p.Value.ToString();
 
 							// add proper formatting depending on data type
-							switch( p.SqlDbType.ToString().ToLower() )
+							switch( p.SqlDbType.ToString().ToLowerInvariant() )
 							{
 								case "nvarchar":
 								case "varchar":
@@ -160,6 +162,7 @@ namespace ALBEZO.Common.Data
 								case "time":
 								case "datetime2":
 								case "datetimeoffset":
+								case "bit":
 									// Quotes are doubled so that a value such as O'Neil becomes
 									// 'O''Neil' and stays a single literal.
 									sb.Append( "\t" + p.ParameterName + " = '" + value.Replace("'", "''") + "',\r\n" );

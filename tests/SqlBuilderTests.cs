@@ -75,7 +75,7 @@ namespace ALBEZO.Common.Data.Tests
 		}
 
 		/// <summary>
-		/// An array: numbers unquoted, DBNull as NULL, text, GUID and date values quoted.
+		/// An array: numbers unquoted, DBNull as NULL, text, GUID, date and bit values quoted.
 		/// </summary>
 		[Fact]
 		public void ArrayQuotesByTypeAndWritesDBNullAsNull()
@@ -86,7 +86,8 @@ namespace ALBEZO.Common.Data.Tests
 				Param("@Note", SqlDbType.VarChar, DBNull.Value),
 				Param("@City", SqlDbType.NChar, "New York"),
 				Param("@Region", SqlDbType.UniqueIdentifier, new Guid("6f9619ff-8b86-d011-b42d-00c04fc964ff")),
-				Param("@Day", SqlDbType.Date, new DateTime(2026, 12, 13))
+				Param("@Day", SqlDbType.Date, new DateTime(2026, 12, 13)),
+				Param("@Active", SqlDbType.Bit, true)
 			};
 			Assert.Equal(Script(
 				"--TSQL Start",
@@ -95,12 +96,13 @@ namespace ALBEZO.Common.Data.Tests
 				"\t@Note = NULL,",
 				"\t@City = 'New York',",
 				"\t@Region = '6f9619ff-8b86-d011-b42d-00c04fc964ff',",
-				"\t@Day = '12/13/2026 00:00:00'",
+				"\t@Day = '2026-12-13T00:00:00.000',",
+				"\t@Active = 'True'",
 				"--TSQL End"), SqlBuilder.BuildISQL("dbo.GetOrder", procParams));
 		}
 
 		/// <summary>
-		/// Under de-DE a decimal and a date still come out in the invariant culture.
+		/// Under tr-TR a decimal comes out in the invariant culture, dates in ISO 8601 and a GUID quoted.
 		/// </summary>
 		[Fact]
 		public void ScriptDoesNotDependOnCulture()
@@ -108,17 +110,21 @@ namespace ALBEZO.Common.Data.Tests
 			SqlParameter[] procParams =
 			{
 				Param("@Price", SqlDbType.Decimal, 19.99m),
-				Param("@At", SqlDbType.DateTime, new DateTime(2026, 12, 1, 8, 30, 0))
+				Param("@At", SqlDbType.DateTime, new DateTime(2026, 12, 1, 8, 30, 0)),
+				Param("@Sent", SqlDbType.DateTimeOffset, new DateTimeOffset(2026, 12, 1, 8, 30, 0, TimeSpan.FromHours(1))),
+				Param("@Id", SqlDbType.UniqueIdentifier, new Guid("6f9619ff-8b86-d011-b42d-00c04fc964ff"))
 			};
 			CultureInfo culture = CultureInfo.CurrentCulture;
-			CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+			CultureInfo.CurrentCulture = new CultureInfo("tr-TR");
 			try
 			{
 				Assert.Equal(Script(
 					"--TSQL Start",
 					"EXEC dbo.SetPrice",
 					"\t@Price = 19.99,",
-					"\t@At = '12/01/2026 08:30:00'",
+					"\t@At = '2026-12-01T08:30:00.000',",
+					"\t@Sent = '2026-12-01T08:30:00.000+01:00',",
+					"\t@Id = '6f9619ff-8b86-d011-b42d-00c04fc964ff'",
 					"--TSQL End"), SqlBuilder.BuildISQL("dbo.SetPrice", procParams));
 			}
 			finally
