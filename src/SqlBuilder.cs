@@ -143,7 +143,7 @@ namespace ALBEZO.Common.Data
 							// numbers come out the same on every machine; dates take the ISO 8601
 							// form, which SQL Server reads the same under every language.
 							string format = p.Value is DateTime ? "yyyy-MM-ddTHH:mm:ss.fff" : p.Value is DateTimeOffset ? "yyyy-MM-ddTHH:mm:ss.fffzzz" : null;
-							string value = p.Value is IFormattable ? ((IFormattable)p.Value).ToString(format, CultureInfo.InvariantCulture) : p.Value.ToString();
+							string value = p.Value is IFormattable formattable ? formattable.ToString(format, CultureInfo.InvariantCulture) : p.Value.ToString();
 
 							// add proper formatting depending on data type
 							switch( p.SqlDbType.ToString().ToLowerInvariant() )
